@@ -1,0 +1,191 @@
+using System;
+using System.Collections.Specialized;
+using System.Data;
+using System.Data.OleDb;
+using Microsoft.VisualBasic;
+using Microsoft.VisualBasic.CompilerServices;
+using TORTERIO.TORTERIOTools;
+
+namespace TORTERIO
+{
+    public class ISHDB
+    {
+        private OleDbConnection pConnection;
+        private string pConnstr;
+
+        public static string GetConnstrMdb(string filename)
+        {
+            // nur für access 32 Bit
+            string connstr = "Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" + filename;
+            return connstr;
+        }
+
+        public static string GetConnstrMdb64(string filename)
+        {
+            //nur für SQL 64 Bit
+            string connstr = "Provider=SQLOLEDB;Data Source=dbserver.example\\SQL2005;Initial Catalog=lgnv;User ID=sa;Password=<password>";
+
+            return connstr;
+        }
+
+        public DataTable RunQuery(string SQL)
+        {
+            try
+            {
+                if (pConnection.State != ConnectionState.Open)
+                {
+                    bool failed = OpenConnection();
+                    if (!failed)
+                    {
+                        return null;
+                    }
+                }
+
+                if (SQL.Trim().Length > 0)
+                {
+                    OleDbCommand comm = new OleDbCommand(SQL, pConnection);
+                    DataTable table = new DataTable();
+                    OleDbDataAdapter da = new OleDbDataAdapter(comm);
+                    da.Fill(table);
+                    return table;
+                }
+                else
+                {
+                    return null;
+                }
+            }
+            catch (Exception exc)
+            {
+                ProjectData.SetProjectError(exc);
+                Exception ex = exc;
+                ProjectData.ClearProjectError();
+                return null;
+            }
+        }
+
+        public DataTable RunQuery(string SQL, StringCollection ParamNames, StringCollection ParamVals)
+        {
+            try
+            {
+                if (pConnection.State != ConnectionState.Open)
+                {
+                    bool failed = OpenConnection();
+                    if (!failed)
+                    {
+                        return null;
+                    }
+                }
+
+                if (SQL.Trim().Length > 0)
+                {
+                    OleDbCommand comm = new OleDbCommand(SQL, pConnection);
+
+                    int i = 0;
+                    int upperBound = ParamNames.Count - 1;
+                    for (i = 0; i <= upperBound; i++)
+                    {                        
+                        comm.Parameters.Add(new OleDbParameter(ParamNames[i], ParamVals[i]));
+                        SQL = SQL.Replace("@" + ParamNames[i], "?");
+                    }
+                    comm.CommandText = SQL;
+
+                    DataTable table = new DataTable();
+                    OleDbDataAdapter da = new OleDbDataAdapter(comm);
+                    da.Fill(table);
+                    return table;
+                }
+                else
+                {
+                    return null;
+                }
+            }
+            catch (Exception exc)
+            {
+                ProjectData.SetProjectError(exc);
+                Exception ex = exc;
+                ProjectData.ClearProjectError();
+                return null;
+            }
+        }
+
+        public bool OpenConnection()
+        {
+            bool connected = false;
+            try
+            {
+                if (pConnection == null)
+                    pConnection = new OleDbConnection(pConnstr);
+                if (pConnection.State != ConnectionState.Open)
+                    pConnection.Open();
+                connected = true;
+            }
+
+            catch (Exception exc)
+            {
+                ProjectData.SetProjectError(exc);
+                Exception ex = exc;
+                connected = false;
+                ProjectData.ClearProjectError();
+            }
+            
+            
+            return connected;
+        }
+
+        public string TestConnection()
+        {
+            try
+            {
+                if (pConnection == null)
+                    pConnection = new OleDbConnection(pConnstr);
+                if (pConnection.State != ConnectionState.Open)
+                    pConnection.Open();
+                pConnection.Close();
+                return "";
+            }
+
+            catch (Exception exc)
+            {
+                ProjectData.SetProjectError(exc);
+                Exception ex = exc;
+                string message = ex.ToString();
+                ProjectData.ClearProjectError();
+                return message;
+            }
+            
+        }
+
+        public void CloseConnection() {
+            try
+            {
+                if (pConnection.State == ConnectionState.Open)
+                    pConnection.Close();
+            }
+
+            catch (Exception exc)
+            {
+                ProjectData.SetProjectError(exc);
+                Exception ex = exc;
+                ProjectData.ClearProjectError();
+            }
+            
+        }
+
+        public void RunNonQuery(string sql)
+        {
+            if (pConnection.State != ConnectionState.Open)
+                OpenConnection();
+
+            OleDbCommand comm = new OleDbCommand(sql, pConnection);
+            comm.ExecuteNonQuery();
+        }
+
+        public ISHDB(string Connstr)
+        {
+            pConnstr = Connstr;
+            pConnection = new OleDbConnection();
+            pConnection.ConnectionString = pConnstr;
+        }
+            
+    }
+}
