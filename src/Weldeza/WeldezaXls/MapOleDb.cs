@@ -75,6 +75,7 @@ namespace TORTERIO
 
                     OleDbCommand cmd = new OleDbCommand(SQL, connection);
                     cmd.ExecuteNonQuery();
+                    functionReturnValue = true;
                 }
             }
             catch (Exception ex)
