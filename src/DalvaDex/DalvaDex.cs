@@ -2,6 +2,7 @@ using System;
 using System.Collections.Specialized;
 using System.Data;
 using System.Data.OleDb;
+using System.Text.RegularExpressions;
 using Microsoft.VisualBasic;
 using Microsoft.VisualBasic.CompilerServices;
 using TORTERIO.TORTERIOTools;
@@ -23,7 +24,7 @@ namespace TORTERIO
         public static string GetConnstrMdb64(string filename)
         {
             //nur für SQL 64 Bit
-            string connstr = "Provider=SQLOLEDB;Data Source=dbserver.example\\SQL2005;Initial Catalog=lgnv;User ID=sa;Password=<password>";
+            string connstr = My.MySettings.Default.ConnstrMdb64;
 
             return connstr;
         }
@@ -80,13 +81,16 @@ namespace TORTERIO
                 {
                     OleDbCommand comm = new OleDbCommand(SQL, pConnection);
 
+                    // die Platzhalter ? werden der Reihe nach gebunden: Parameter in der Reihenfolge der @Namen im SQL anfügen
                     int i = 0;
-                    int upperBound = ParamNames.Count - 1;
-                    for (i = 0; i <= upperBound; i++)
+                    SQL = Regex.Replace(SQL, @"@(\w+)", m =>
                     {                        
+                        i = ParamNames.IndexOf(m.Groups[1].Value);
+                        if (i < 0)
+                            return m.Value;
                         comm.Parameters.Add(new OleDbParameter(ParamNames[i], ParamVals[i]));
-                        SQL = SQL.Replace("@" + ParamNames[i], "?");
-                    }
+                        return "?";
+                    });
                     comm.CommandText = SQL;
 
                     DataTable table = new DataTable();

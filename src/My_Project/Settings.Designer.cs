@@ -14,5 +14,13 @@ namespace TORTERIO.My {
         {
             get { return defaultInstance; }
         }
+
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Configuration.SpecialSettingAttribute(global::System.Configuration.SpecialSetting.ConnectionString)]
+        [global::System.Configuration.DefaultSettingValueAttribute("")]
+        public string ConnstrMdb64
+        {
+            get { return ((string)(this["ConnstrMdb64"])); }
+        }
     }
 }

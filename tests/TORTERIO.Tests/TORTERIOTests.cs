@@ -40,6 +40,11 @@ namespace TORTERIO.Tests
 
             Assert.Single(table.Rows);
             Assert.Equal("nut", table.Rows[0]["Name"]);
+
+            // names in another order than in the SQL, one the prefix of another
+            table = NewPartsDb().RunQuery("SELECT Name FROM Parts WHERE Name <> @namex AND Qty > @name",
+                new StringCollection { "name", "namex" }, new StringCollection { "50", "washer" });
+            Assert.Equal("nut", table.Rows[0]["Name"]);
         }
 
         [Fact]
@@ -49,6 +54,7 @@ namespace TORTERIO.Tests
             Assert.True(db.OpenConnection());
             Assert.Equal("", db.TestConnection());
             db.CloseConnection();
+            Assert.DoesNotContain("Password", ISHDB.GetConnstrMdb64("lgnv"));
 
             WeldezaOleDb xls = new WeldezaOleDb(XlsConnstr(NewFile("book.xlsx")));
             Assert.True(xls.OpenConnection());
@@ -118,6 +124,7 @@ namespace TORTERIO.Tests
             {
                 Assert.Null(XlsOleDb.getDbConn("not a connection string"));
                 Assert.Null(XlsOleDb.getXlsSheetContent(ref conn, "Empty$", TORTERIOMessaging.MsgTypes.tShowMessageAlways));
+                Assert.Null(XlsOleDb.getXlsSheetContent(ref conn, "Missing$", TORTERIOMessaging.MsgTypes.tShowMessageAlways));
             }
             finally
             {
@@ -125,6 +132,7 @@ namespace TORTERIO.Tests
             }
             Assert.Contains("Error creating OleDbConnection", shown.ToString());
             Assert.Contains("does not get data from Sheet 'Empty$'", shown.ToString());
+            Assert.Contains("cannot read Sheet 'Missing$'", shown.ToString());
         }
 
         [Fact]

@@ -197,15 +197,15 @@ namespace TORTERIO
                     {
 
                     }
+                }
 
-                    try
-                    {
-                        connection.Dispose();
-                    }
-                    catch (Exception)
-                    {
+                try
+                {
+                    connection.Dispose();
+                }
+                catch (Exception)
+                {
 
-                    }
                 }
                 DbConn = null;
             }

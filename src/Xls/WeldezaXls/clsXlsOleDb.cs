@@ -126,6 +126,8 @@ namespace TORTERIO
                 {
                     ProjectData.SetProjectError(exc);
                     Exception ex = exc;
+                    dbTableDataTable = null;
+                    TORTERIOMessaging.MessageAdd2("Function 'getXlsSheetContent' cannot read Sheet '" + SheetName + "': " + ex.Message, null, ErrMsgType, false);
                     ProjectData.ClearProjectError();
                 }
                 finally
@@ -215,6 +217,7 @@ namespace TORTERIO
                 {
                     ProjectData.SetProjectError(exc);
                     Exception ex = exc;
+                    TORTERIOMessaging.MessageAdd2("Function 'getXlsSheetnames' cannot read the sheet names: " + ex.Message, null, TORTERIOMessaging.MsgTypes.tShowMessageAlways, false);
                     ProjectData.ClearProjectError();
                 }
                 finally
@@ -238,9 +241,15 @@ namespace TORTERIO
             OleDbTransaction dbTransAct = (OleDbTransaction)DbTrAct;
 
             OleDbCommand cmd = new OleDbCommand(Str, dbConn, dbTransAct);
-            cmd.ExecuteNonQuery();
-            cmd.Dispose();
-            cmd = null;
+            try
+            {
+                cmd.ExecuteNonQuery();
+            }
+            finally
+            {
+                cmd.Dispose();
+                cmd = null;
+            }
 
             functionReturnValue = true;
             return functionReturnValue;
