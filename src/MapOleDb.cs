@@ -19,7 +19,7 @@ namespace TORTERIO
 
             try
             {
-                if ((int)connection.State != (int)ConnectionState.Open)
+                if (connection.State != ConnectionState.Open)
                     connection.Open();
 
                 schemaTable = connection.GetSchema("TABLES");
@@ -61,12 +61,11 @@ namespace TORTERIO
 
             try
             {
-                if ((int)connection.State != (int)ConnectionState.Open)
+                if (connection.State != ConnectionState.Open)
                     connection.Open();
 
                 // Check if table to be deleted exists, otherwise generate error!
-                object argDbConn = connection;
-                if (doesTableExist(ref argDbConn, TableName))
+                if (doesTableExist(ref DbConn, TableName))
                 {
                     string SQL = "DROP TABLE " + TableName;
 
@@ -109,7 +108,7 @@ namespace TORTERIO
 
             try
             {
-                if ((int)connection.State != (int)ConnectionState.Open)
+                if (connection.State != ConnectionState.Open)
                 {
                     connection.Open();
                 }
@@ -141,7 +140,7 @@ namespace TORTERIO
                 if (closeDB)
                 {
                     // Close Connection? 
-                    if ((int)connection.State != (int)ConnectionState.Closed)
+                    if (connection.State != ConnectionState.Closed)
                     {
                         // Yes: close the Database
                         try
@@ -187,7 +186,7 @@ namespace TORTERIO
             // Close Dababase
             if ((connection != null))
             {
-                if ((int)connection.State != (int)ConnectionState.Closed)
+                if (connection.State != ConnectionState.Closed)
                 {
                     try
                     {

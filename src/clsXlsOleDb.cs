@@ -33,8 +33,7 @@ namespace TORTERIO
             // Create Connection (Verbindung Eststellung)
             try
             {
-                OleDbConnection withVar = new OleDbConnection(ConnStr);
-                dbConn = withVar;
+                dbConn = new OleDbConnection(ConnStr);
             }
 
             catch (Exception exc)
@@ -207,8 +206,8 @@ namespace TORTERIO
 
                 foreach (DataRow row in dt.Rows)
                 {
-                    Array.Resize(ref sheets, sheets.GetUpperBound(0) + 1 + 1);
-                    sheets[sheets.GetUpperBound(0)] = row["table_name"].ToString();
+                    Array.Resize(ref sheets, sheets.Length + 1);
+                    sheets[sheets.Length - 1] = row["table_name"].ToString();
                 }
             }
 
@@ -235,7 +234,6 @@ namespace TORTERIO
         public static bool executeOleDbCommandNonQuery(ref object DbConn, ref object DbTrAct, string Str)
         {
             bool functionReturnValue = false;
-            functionReturnValue = false;
 
             OleDbConnection dbConn = (OleDbConnection)DbConn;
             OleDbTransaction dbTransAct = (OleDbTransaction)DbTrAct;
