@@ -35,8 +35,8 @@ namespace TORTERIO
             {
                 if (pConnection.State != ConnectionState.Open)
                 {
-                    bool failed = OpenConnection();
-                    if (!failed)
+                    bool connected = OpenConnection();
+                    if (!connected)
                     {
                         return null;
                     }
@@ -70,8 +70,8 @@ namespace TORTERIO
             {
                 if (pConnection.State != ConnectionState.Open)
                 {
-                    bool failed = OpenConnection();
-                    if (!failed)
+                    bool connected = OpenConnection();
+                    if (!connected)
                     {
                         return null;
                     }

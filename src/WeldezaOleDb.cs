@@ -24,8 +24,8 @@ namespace TORTERIO
 
                 if (pConnection.State != ConnectionState.Open)
                 {
-                    bool failed = OpenConnection();
-                    if (!failed)
+                    bool connected = OpenConnection();
+                    if (!connected)
                     {
                         return null;
                     }
