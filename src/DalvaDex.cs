@@ -58,7 +58,6 @@ namespace TORTERIO
             catch (Exception exc)
             {
                 ProjectData.SetProjectError(exc);
-                Exception ex = exc;
                 ProjectData.ClearProjectError();
                 return null;
             }
@@ -106,7 +105,6 @@ namespace TORTERIO
             catch (Exception exc)
             {
                 ProjectData.SetProjectError(exc);
-                Exception ex = exc;
                 ProjectData.ClearProjectError();
                 return null;
             }
@@ -127,7 +125,6 @@ namespace TORTERIO
             catch (Exception exc)
             {
                 ProjectData.SetProjectError(exc);
-                Exception ex = exc;
                 connected = false;
                 ProjectData.ClearProjectError();
             }
@@ -169,7 +166,6 @@ namespace TORTERIO
             catch (Exception exc)
             {
                 ProjectData.SetProjectError(exc);
-                Exception ex = exc;
                 ProjectData.ClearProjectError();
             }
             

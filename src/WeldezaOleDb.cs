@@ -52,7 +52,6 @@ namespace TORTERIO
             catch (Exception exc)
             {
                 ProjectData.SetProjectError(exc);
-                Exception ex = exc;
                 ProjectData.ClearProjectError();
                 return null;
             }
@@ -75,7 +74,6 @@ namespace TORTERIO
             catch (Exception exc)
             {
                 ProjectData.SetProjectError(exc);
-                Exception ex = exc;
                 connected = false;
                 ProjectData.ClearProjectError();
             }
@@ -123,7 +121,6 @@ namespace TORTERIO
             catch (Exception exc)
             {
                 ProjectData.SetProjectError(exc);
-                Exception ex = exc;
                 ProjectData.ClearProjectError();
             }
         }

@@ -39,7 +39,6 @@ namespace TORTERIO
             catch (Exception exc)
             {
                 ProjectData.SetProjectError(exc);
-                Exception ex = exc;
                 dbConn = null;
                 TORTERIOMessaging.MessageAdd2("Error creating OleDbConnection", null, TORTERIOMessaging.MsgTypes.tShowMessageAlways, false);
                 ProjectData.ClearProjectError();
