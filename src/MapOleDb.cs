@@ -116,7 +116,7 @@ namespace TORTERIO
                 comm = new OleDbCommand(CmdStr, connection);
                 comm.ExecuteNonQuery();
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 functionReturnValue = false;
             }
